@@ -159,7 +159,7 @@ public partial class UIResizerComponent : Node
             var targetWidth = _initialTargetMinSize.X + (deltaMouse.X * _activeDirections.X);
             var targetHeight = _initialTargetMinSize.Y + (deltaMouse.Y * _activeDirections.Y);
 
-            var inherentMin = _target.GetCombinedMinimumSize();
+            var inherentMin = _target.GetMinimumSize();
             // The configured minimum never goes below what the content itself needs.
             var usableMinWidth = Mathf.Max(MinWidth, inherentMin.X);
             var usableMinHeight = Mathf.Max(MinHeight, inherentMin.Y);
