@@ -41,6 +41,7 @@ public class WindowTests : SceneTest
 		DisplayServer.WarpMouse(new Vector2I(100, 100));
 		Frame();
 		Assert.Equal(new Vector2I(600, 350), window.Position);
+		DisplayServer.ScreenSize = new Vector2I(1920, 1080);
 		Node<Button>(buttons + "Maximize").EmitSignalPressed();
 		Assert.Equal((Window.ModeEnum.Windowed, new Vector2I(1152, 648), new Vector2I(384, 216)), (window.Mode, window.Size, window.Position));
 		Node<Button>(buttons + "Minimize").EmitSignalPressed();
