@@ -4,6 +4,8 @@ using System;
 public partial class FileBar : TabBar
 {
 	public CodeEdit EditorWindow;
+	// The tab whose text the editor shows, so its edits go back into it before another is shown.
+	private int ShownTabID = -1;
 	public override void _Ready()
 	{
 		TabClosePressed += OnTabClosePressed;
@@ -20,7 +22,7 @@ public partial class FileBar : TabBar
 		AddTab(path.GetFile());
 		int CurrentTabID = TabCount - 1;
 
-		FileAccess f = FileAccess.Open(path, FileAccess.ModeFlags.Read);
+		using FileAccess f = FileAccess.Open(path, FileAccess.ModeFlags.Read);
 		
 		if (f != null)
 		{
@@ -38,6 +40,9 @@ public partial class FileBar : TabBar
 	/// </summary>
 	private void OnTabClosePressed(long tabIndex)
 	{
+		// Keeps the edits of the shown tab, unless it is the one closing, before the tabs move.
+		if (ShownTabID >= 0 && ShownTabID != tabIndex) SetTabMetadata(ShownTabID, EditorWindow.Text);
+		ShownTabID = -1;
 		RemoveTab((int)tabIndex);
 
 
@@ -57,7 +62,9 @@ public partial class FileBar : TabBar
 		// Tabs whose file failed to open have Nil metadata and leave the editor unchanged.
 		if (GetTabMetadata((int)index).VariantType != Variant.Type.Nil)
 		{
+			if (ShownTabID >= 0) SetTabMetadata(ShownTabID, EditorWindow.Text);
 			EditorWindow.Text = GetTabMetadata((int)index).ToString();
+			ShownTabID = (int)index;
 		}
 	}
 

@@ -81,8 +81,8 @@ public partial class TerminalTextEdit : TextEdit
 			// Handle newline submission
 			if (keyEvent.Keycode == Key.Enter || keyEvent.Keycode == Key.KpEnter)
 			{
-				// Grab current typed command
-				string currentLineText = GetLine(GetCaretLine()).Substring(_protectedColumn).Trim();
+				// Grab the command typed on the prompt line, wherever the caret was clicked
+				string currentLineText = GetLine(_protectedLine).Substring(_protectedColumn).Trim();
 
 				if (!string.IsNullOrWhiteSpace(currentLineText))
 				{
@@ -95,6 +95,9 @@ public partial class TerminalTextEdit : TextEdit
 
 				// Move editor line manually before execution
 				_isUpdatingText = true;
+				// The new line goes at the end, so earlier read-only lines are not split.
+				SetCaretLine(GetLineCount() - 1);
+				SetCaretColumn(GetLine(GetLineCount() - 1).Length);
 				InsertTextAtCaret("\n");
 				// The new last line becomes the prompt, so everything above it is now read-only.
 				_protectedLine = GetLineCount() - 1;

@@ -5,9 +5,12 @@ using System.IO;
 
 namespace Godot;
 
-public class GodotObject
+public class GodotObject : IDisposable
 {
 	public static bool IsInstanceValid(GodotObject instance) => instance != null;
+
+	// The stand-in holds no native object or open file to release.
+	public void Dispose() { }
 }
 
 public class Node : GodotObject

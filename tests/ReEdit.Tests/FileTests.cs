@@ -70,6 +70,14 @@ public class FileTests : SceneTest
 		Load();
 		OpenFile(Write("a.txt"));
 		OpenFile(Write("b.txt"));
+		Frame();
+		Scene.EditWnd.PushInput(new InputEventKey { Pressed = true, Unicode = '!' });
+		var edited = Scene.EditWnd.Text;
+		Scene.bar.CurrentTab = 0;
+		Assert.Equal("text of a.txt", Scene.EditWnd.Text);
+		Scene.bar.CurrentTab = 1;
+		Assert.Equal(edited, Scene.EditWnd.Text);
+
 		Scene.bar.EmitSignalTabClosePressed(1);
 		Assert.Equal(0, Scene.bar.CurrentTab);
 		Assert.Equal("text of a.txt", Scene.EditWnd.Text);

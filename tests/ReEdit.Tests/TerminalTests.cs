@@ -25,12 +25,20 @@ public class TerminalTests : SceneTest
 	public void PowerShellAnswersTypedLines()
 	{
 		Load();
-		Assert.StartsWith("ReEdit Terminal - 0.1.3\n", Terminal.Text);
+		var header = Terminal.Text;
+		Assert.StartsWith("ReEdit Terminal - 0.1.3\n", header);
 		WaitFor(() => LastLine.StartsWith("PS "));
 		Type("1+2");
 		Press(Key.Enter);
 		WaitFor(() => Terminal.Text.Split('\n').Contains("3") && LastLine.StartsWith("PS "));
 		Assert.Equal((Terminal.GetLineCount() - 1, LastLine.Length), (Terminal.GetCaretLine(), Terminal.GetCaretColumn()));
+
+		// Enter with the caret clicked onto an earlier, shorter line sends the prompt's line and leaves the rest.
+		Type("2+3");
+		Terminal.SetCaretLine(3);
+		Press(Key.Enter);
+		WaitFor(() => Terminal.Text.Split('\n').Contains("5") && LastLine.StartsWith("PS "));
+		Assert.StartsWith(header, Terminal.Text);
 
 		var process = typeof(TerminalTextEdit).GetField("_psProcess", BindingFlags.NonPublic | BindingFlags.Instance);
 		using var powerShell = Process.GetProcessById((int)((Godot.Collections.Dictionary)process.GetValue(Terminal))["pid"]);
