@@ -1,4 +1,3 @@
-using ReEdit;
 using Godot;
 using System;
 
@@ -52,8 +51,6 @@ public partial class Titlebar : PanelContainer
 		Window window = GetWindow();
 		if (_isMaximized)
 		{
-			HWND t_Hwnd = new HWND();
-			t_Hwnd.handle_ = new C_HwndGetHandle(new C_HwndHandle());
 			window.Mode = Window.ModeEnum.Windowed;
 			window.Size = new Vector2I(1152, 648);
 
