@@ -146,10 +146,6 @@ public partial class TerminalTextEdit : TextEdit
 	{
 		_isUpdatingText = true;
 
-		// Save current typed text state temporarily
-		int typingLine = GetCaretLine();
-		int typingCol = GetCaretColumn();
-
 		// Move cursor to the very end to safely insert system outputs
 		SetCaretLine(GetLineCount() - 1);
 		SetCaretColumn(GetLine(GetLineCount() - 1).Length);
